@@ -24,7 +24,16 @@ namespace Shell
             string dataName = args[3];
 
             var singleInstanceMutex = new Mutex(false, mutexName);
-            var lockAcquired = singleInstanceMutex.WaitOne(waitMax);
+            bool lockAcquired;
+            try
+            {
+                lockAcquired = singleInstanceMutex.WaitOne(waitMax);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The last owner ended without releasing the lock, which is now held here.
+                lockAcquired = true;
+            }
             if (lockAcquired)
             {
                 // The lock is released at once, so this only checks that it can be taken within

@@ -29,4 +29,16 @@ public class ShellTests
             Assert.True(ShellEnds("NoSuchApp.exe", "ShellTestsHeld", "100"));
         }
     }
+
+    [Fact]
+    public void AbandonedLockIsTakenAndTheAppHosted()
+    {
+        using (var mutex = new Mutex(false, "ShellTestsAbandoned"))
+        {
+            var owner = new Thread(() => mutex.WaitOne());
+            owner.Start();
+            owner.Join();
+            Assert.True(ShellEnds("App.exe", "ShellTestsAbandoned", "1000"));
+        }
+    }
 }
